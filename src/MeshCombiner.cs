@@ -1,0 +1,43 @@
+using UnityEngine;
+
+[RequireComponent(typeof(MeshFilter))]
+[RequireComponent(typeof(MeshRenderer))]
+public class MeshCombiner : MonoBehaviour {
+
+	public bool disableAtStart;
+	public bool keepColliders = true;
+
+	void Start () {
+		CombineMeshes();
+	}
+
+	void Update () {
+	
+	}
+
+	private void CombineMeshes() {
+		MeshFilter[] meshFilters = GetComponentsInChildren<MeshFilter>();
+		CombineInstance[] combineInstances = new CombineInstance[meshFilters.Length];
+		
+		for(int i = 0; i < meshFilters.Length; i++)
+		{
+			if(meshFilters[i].gameObject.GetComponent<Renderer>() == null)
+				continue;
+
+			combineInstances[i].mesh = meshFilters[i].sharedMesh;
+			combineInstances[i].transform = meshFilters[i].transform.localToWorldMatrix;
+			if(keepColliders)
+				meshFilters[i].gameObject.GetComponent<Renderer>().enabled = false;
+			else
+				meshFilters[i].gameObject.SetActive(false);
+		}
+		
+		transform.GetComponent<MeshFilter>().mesh = new Mesh();
+		transform.GetComponent<MeshFilter>().mesh.CombineMeshes(combineInstances);
+		transform.gameObject.GetComponent<Renderer>().enabled = true;
+		transform.gameObject.SetActive(true);
+
+		if(disableAtStart)
+			gameObject.SetActive(false);
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class SoundEffect : MonoBehaviour
+{
+	public AudioSource audioSource;
+	public AudioClip audioClip;
+
+	public void PlaySoundEffect()
+	{
+		if(audioSource != null && audioClip != null)
+		{
+			audioSource.PlayOneShot(audioClip);
+		}
+	}
+}

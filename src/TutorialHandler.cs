@@ -1,0 +1,99 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TutorialHandler : MonoBehaviour
+{
+    public List<GameObject> tutorialEntries;
+    public GameObject getReady;
+
+    private int currentEntry = 0;
+
+    public float alpha = 0.7f;
+    public float fadeSpeed = 5.0f;
+
+    private static TutorialHandler _instance;
+    public static TutorialHandler instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = FindObjectOfType<TutorialHandler>();
+            }
+            return _instance;
+        }
+    }
+
+    void Start()
+    {
+        SetCurrentEntry();
+        SetGetReady(false);
+    }
+
+    void Update()
+    {
+
+    }
+
+    public void SetGetReady(bool enable)
+    {
+        if(getReady == null)
+        {
+            return;
+        }
+        
+        if (enable)
+        {
+            StartCoroutine(Fade(getReady, alpha));
+        }
+        else
+        {
+            StartCoroutine(Fade(getReady, 0.0f));
+        }
+    }
+
+    public void NextEntry()
+    {
+        currentEntry += 1;
+        SetCurrentEntry();
+    }
+
+    private void SetCurrentEntry()
+    {
+        for(int i = 0; i < tutorialEntries.Count; i++)
+        {
+            if(i == currentEntry)
+            {
+                StartCoroutine(Fade(tutorialEntries[i], alpha));
+            }
+            else
+            {
+                StartCoroutine(Fade(tutorialEntries[i], 0.0f));
+            }
+        }
+    }
+
+    private IEnumerator Fade(GameObject entry, float alpha)
+    {
+        Text img = entry.GetComponentInChildren<Text>();
+
+        if(img != null)
+        {
+            while (img.color.a != alpha)
+            {
+                if (!PlatformSettings.instance.gamePaused)
+                {
+                    img.color = Color.Lerp(img.color, new Color(img.color.r, img.color.g, img.color.b, alpha), Time.fixedDeltaTime * fadeSpeed);
+
+                    if (Mathf.Abs(img.color.a - alpha) < 0.05f)
+                    {
+                        img.color = new Color(img.color.r, img.color.g, img.color.b, alpha);
+                    }
+                }
+                yield return new WaitForFixedUpdate();
+            }
+        }
+    }
+}
