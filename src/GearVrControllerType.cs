@@ -1,0 +1,4 @@
+public enum GearVrControllerType {
+	Touch,
+	GearVr
+}

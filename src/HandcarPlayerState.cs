@@ -1,0 +1,7 @@
+public enum HandcarPlayerState
+{
+    Start,
+    Ready,
+    Move,
+    Dead
+}

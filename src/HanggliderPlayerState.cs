@@ -1,0 +1,7 @@
+public enum HanggliderPlayerState
+{
+	Start,
+	Ready,
+	Fly,
+	Dead
+}

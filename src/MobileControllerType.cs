@@ -1,0 +1,10 @@
+public enum MobileControllerType {
+	None,
+	Touchpad,
+	GearVRL,
+	GearVRR,
+	DaydreamL,
+	DaydreamR,
+	Joystick,
+	Gaze
+}

@@ -1,0 +1,5 @@
+public enum MobilePlatform {
+	GearVR,
+	Daydream,
+	Cardboard
+}

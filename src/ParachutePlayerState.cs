@@ -1,0 +1,10 @@
+public enum ParachutePlayerState
+{
+    Start,
+    CatapultLoad,
+    CatapultLaunch,
+    Fly,
+    Parachute,
+    Damage,
+    Dead
+}

@@ -1,0 +1,6 @@
+public enum ParachuteState
+{
+    Base,
+    Open,
+    Damage
+}

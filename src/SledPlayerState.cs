@@ -1,0 +1,10 @@
+public enum SledPlayerState {
+    Start,
+    CatapultLoad,
+    CatapultLaunched,
+    StartSlide,
+    Slide,
+    Damage,
+    Finish,
+    Dead
+}
