@@ -59,15 +59,15 @@ public static class OVRInput
 
 	static HashSet<Controller> connected = new HashSet<Controller>();
 	static Dictionary<object, bool> held = new Dictionary<object, bool>(), last = new Dictionary<object, bool>(), down = new Dictionary<object, bool>(), up = new Dictionary<object, bool>();
-	static Quaternion rotation = Quaternion.identity, recenter = Quaternion.identity;
+	static Quaternion rotation = Quaternion.identity;
 
 	public static bool IsControllerConnected(Controller controller) { return connected.Contains(controller); }
 	public static bool Get(Button button, Controller controller) { return Input.Get(held, button); }
 	public static bool Get(Touch touch, Controller controller) { return Input.Get(held, touch); }
 	public static bool GetDown(Button button, Controller controller) { return Input.Get(down, button); }
 	public static bool GetUp(Touch touch, Controller controller) { return Input.Get(up, touch); }
-	public static Quaternion GetLocalControllerRotation(Controller controller) { return Quaternion.Inverse(recenter) * rotation; }
-	public static void RecenterController(Controller controller) { recenter = rotation; }
+	public static Quaternion GetLocalControllerRotation(Controller controller) { return rotation; }
+	public static void RecenterController(Controller controller) { }
 
 	public static Controller GetActiveController()
 	{
@@ -88,7 +88,7 @@ public static class OVRInput
 		last.Clear();
 		down.Clear();
 		up.Clear();
-		rotation = recenter = Quaternion.identity;
+		rotation = Quaternion.identity;
 	}
 }
 
@@ -108,7 +108,7 @@ public static class OVRManager
 
 public static class OVRPlugin
 {
-	public static float GetAppFramerate() { return 1f / Time.unscaledDeltaTime; }
+	public static float GetAppFramerate() { return (float)Math.Round(1f / Time.unscaledDeltaTime); }
 }
 
 public static class GvrSettings

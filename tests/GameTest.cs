@@ -20,6 +20,11 @@ public abstract class GameTest
 		Oculus.Platform.Entitlements.entitled = true;
 	}
 
+	protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f)
+	{
+		Assert.True(Vector3.Distance(expected, actual) <= tolerance, "expected " + expected + " but was " + actual);
+	}
+
 	// A tap on the touchpad: touched for a few frames, then released.
 	protected static void Tap()
 	{
