@@ -72,6 +72,7 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		public Keyframe[] keys { get; set; }
+		public AnimationCurve() : this(new Keyframe[0]) { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public int length { get { return keys.Length; } }
 		public float Evaluate(float time)
