@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -8,6 +9,47 @@ using Xunit;
 public abstract class GameTest
 {
 	protected GameTest() { Engine.Reset(); }
+
+	protected CameraEffectsHandler main, crash;
+	protected ControllerHandler controller;
+	protected AudioMixer mixer;
+
+	// What every level holds: the main camera on the head, the platform, the crash camera and the game mode.
+	protected T Level<T>(Transform head) where T : MonoBehaviour, new()
+	{
+		main = MenuScene.Camera("Main Camera", "MainCamera", head, head.position);
+		controller = MenuScene.Platform(main.transform);
+		crash = MenuScene.Camera("CollisionCamera", "Untagged", null, new Vector3(0f, 20f, -10f));
+		crash.gameObject.AddComponent<CollisionCamera>().length = 2f;
+		T mode = MenuScene.Create("GameMode", Vector3.zero).AddComponent<T>();
+		mixer = new AudioMixer();
+		Engine.SetField(mode, "audioMixer", mixer);
+		Engine.SetField(mode, "menuScene", MenuScene.Name);
+		return mode;
+	}
+
+	protected static GameObject Trigger(string name, Vector3 position, GameObject param = null)
+	{
+		GameObject o = MenuScene.Create(name, position);
+		o.AddComponent<BoxCollider>().size = new Vector3(20f, 20f, 1f);
+		o.GetComponent<BoxCollider>().isTrigger = true;
+		EventTrigger trigger = o.AddComponent<EventTrigger>();
+		trigger.triggerName = name;
+		trigger.paramGameObject = param;
+		return o;
+	}
+
+	protected static TutorialHandler Tutorial()
+	{
+		TutorialHandler tutorial = MenuScene.Create("Tutorial", Vector3.zero).AddComponent<TutorialHandler>();
+		for(int i = 0; i < 5; i++)
+			tutorial.tutorialEntries.Add(MenuScene.Create("Entry" + i, Vector3.zero, MenuScene.Create("Tutorial" + i, Vector3.zero).transform).AddComponent<UnityEngine.UI.Text>().transform.parent.gameObject);
+		tutorial.getReady = MenuScene.Create("GetReady", Vector3.zero);
+		tutorial.getReady.AddComponent<UnityEngine.UI.Text>();
+		return tutorial;
+	}
+
+	protected static float Alpha(GameObject entry) { return entry.GetComponentInChildren<UnityEngine.UI.Text>().color.a; }
 
 	protected static void Load(string name, System.Action build)
 	{
@@ -25,13 +67,14 @@ public abstract class GameTest
 		Assert.True(Vector3.Distance(expected, actual) <= tolerance, "expected " + expected + " but was " + actual);
 	}
 
-	// A tap on the touchpad: touched for a few frames, then released.
+	// A tap on the touchpad: touched for a few frames, then released, and a frame more for the scripts
+	// that update before the controller.
 	protected static void Tap()
 	{
 		OVRInput.SetButton(OVRInput.Touch.PrimaryTouchpad, true);
 		Engine.Run(0.1f);
 		OVRInput.SetButton(OVRInput.Touch.PrimaryTouchpad, false);
-		Engine.Frame();
+		Engine.Run(2f / 60f);
 	}
 
 	// A pull of a Gear VR remote's trigger.
@@ -40,6 +83,6 @@ public abstract class GameTest
 		OVRInput.SetButton(OVRInput.Button.PrimaryIndexTrigger, true);
 		Engine.Frame();
 		OVRInput.SetButton(OVRInput.Button.PrimaryIndexTrigger, false);
-		Engine.Frame();
+		Engine.Run(2f / 60f);
 	}
 }
