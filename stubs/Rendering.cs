@@ -89,7 +89,7 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		public float speed { get; set; } = 1f;
-		public readonly HashSet<string> triggers = new HashSet<string>();
+		public readonly List<string> triggers = new List<string>();
 		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		public void SetTrigger(string name) { triggers.Add(name); }
 		public void SetBool(string name, bool value) { bools[name] = value; }
