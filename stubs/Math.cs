@@ -205,9 +205,11 @@ namespace UnityEngine
 		public Vector3 size { get { return extents * 2f; } }
 		public Vector3 min { get { return center - extents; } }
 		public Vector3 max { get { return center + extents; } }
+		// A point on a face counts as inside, whatever the rounding of a hit point there.
 		public bool Contains(Vector3 p)
 		{
-			return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
+			Vector3 d = p - center, e = extents + new Vector3(1e-4f, 1e-4f, 1e-4f);
+			return Math.Abs(d.x) <= e.x && Math.Abs(d.y) <= e.y && Math.Abs(d.z) <= e.z;
 		}
 		internal bool Intersects(Bounds b)
 		{
