@@ -28,6 +28,19 @@ public abstract class GameTest
 		return mode;
 	}
 
+	// The player's object, with its collider, kinematic body and audio, and the pivot and head that carry the main camera.
+	protected GameObject Rider<T>(string name, Vector3 position, out Transform pivot, out Transform head) where T : MonoBehaviour, new()
+	{
+		GameObject o = MenuScene.Create(name, position);
+		o.AddComponent<BoxCollider>();
+		o.AddComponent<Rigidbody>().isKinematic = true;
+		o.AddComponent<AudioSource>();
+		pivot = MenuScene.Create("Pivot", position, o.transform).transform;
+		head = MenuScene.Create("Head", position, pivot).transform;
+		Level<T>(head);
+		return o;
+	}
+
 	protected static GameObject Trigger(string name, Vector3 position, GameObject param = null)
 	{
 		GameObject o = MenuScene.Create(name, position);

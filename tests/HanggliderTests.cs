@@ -17,13 +17,8 @@ public class HanggliderTests : GameTest
 		Entitle();
 		Load("Hangglider", () =>
 		{
-			GameObject o = MenuScene.Create("Player", new Vector3(0f, 10f, -5f));
-			o.AddComponent<BoxCollider>();
-			o.AddComponent<Rigidbody>().isKinematic = true;
-			o.AddComponent<AudioSource>();
-			Transform pivot = MenuScene.Create("Pivot", o.transform.position, o.transform).transform;
-			Transform head = MenuScene.Create("Head", o.transform.position, pivot).transform;
-			Level<HanggliderGameMode>(head);
+			Transform pivot, head;
+			GameObject o = Rider<HanggliderGameMode>("Player", new Vector3(0f, 10f, -5f), out pivot, out head);
 			player = o.AddComponent<HanggliderPlayer>();
 			player.pivot = pivot;
 			player.head = head;

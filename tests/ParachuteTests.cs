@@ -16,13 +16,8 @@ public class ParachuteTests : GameTest
 		Entitle();
 		Load("Parachute", () =>
 		{
-			GameObject o = MenuScene.Create("Player", new Vector3(0f, 0f, -10f));
-			o.AddComponent<BoxCollider>();
-			o.AddComponent<Rigidbody>().isKinematic = true;
-			o.AddComponent<AudioSource>();
-			Transform pivot = MenuScene.Create("Pivot", o.transform.position, o.transform).transform;
-			Transform head = MenuScene.Create("Head", o.transform.position, pivot).transform;
-			Level<ParachuteGameMode>(head);
+			Transform pivot, head;
+			GameObject o = Rider<ParachuteGameMode>("Player", new Vector3(0f, 0f, -10f), out pivot, out head);
 			player = o.AddComponent<ParachutePlayer>();
 			player.head = head;
 			player.pivot = pivot;

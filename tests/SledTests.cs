@@ -52,13 +52,8 @@ public class SledTests : GameTest
 		Entitle();
 		Load("Christmas", () =>
 		{
-			GameObject o = MenuScene.Create("Sled", new Vector3(0f, 0f, -20f));
-			o.AddComponent<BoxCollider>();
-			o.AddComponent<Rigidbody>().isKinematic = true;
-			o.AddComponent<AudioSource>();
-			Transform pivot = MenuScene.Create("Pivot", o.transform.position, o.transform).transform;
-			Transform head = MenuScene.Create("Head", o.transform.position, pivot).transform;
-			Level<ChristmasGameMode>(head);
+			Transform pivot, head;
+			GameObject o = Rider<ChristmasGameMode>("Sled", new Vector3(0f, 0f, -20f), out pivot, out head);
 			sled = MenuScene.Create("SledModel", o.transform.position, pivot).AddComponent<Sled>();
 			sled.effects.Add(sled.gameObject.AddComponent<ParticleSystem>());
 			sled.stopSound = new AudioClip { name = "Land" };
