@@ -9,24 +9,18 @@ namespace UnityEngine
 {
 	public enum KeyCode { Escape }
 
-	public static class Input
+	// The held state of a device's buttons, with the Down and Up edges of the current frame.
+	internal class Buttons
 	{
-		static Dictionary<string, float> axes = new Dictionary<string, float>();
-		static Dictionary<object, bool> held = new Dictionary<object, bool>(), last = new Dictionary<object, bool>(), down = new Dictionary<object, bool>(), up = new Dictionary<object, bool>();
+		readonly Dictionary<object, bool> held = new Dictionary<object, bool>(), last = new Dictionary<object, bool>(), down = new Dictionary<object, bool>(), up = new Dictionary<object, bool>();
 
-		public static bool backButtonLeavesApp { get; set; }
+		static bool Get(Dictionary<object, bool> states, object key) { bool v; return states.TryGetValue(key, out v) && v; }
+		internal bool Held(object key) { return Get(held, key); }
+		internal bool Down(object key) { return Get(down, key); }
+		internal bool Up(object key) { return Get(up, key); }
+		internal void Set(object key, bool pressed) { held[key] = pressed; }
 
-		public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
-		public static bool GetButton(string buttonName) { return Get(held, buttonName); }
-		public static bool GetButtonUp(string buttonName) { return Get(up, buttonName); }
-		public static bool GetKeyDown(KeyCode key) { return Get(down, key); }
-
-		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
-		public static void SetButton(object button, bool pressed) { held[button] = pressed; }
-
-		internal static bool Get(Dictionary<object, bool> states, object key) { bool v; return states.TryGetValue(key, out v) && v; }
-
-		internal static void Edges(Dictionary<object, bool> held, Dictionary<object, bool> last, Dictionary<object, bool> down, Dictionary<object, bool> up)
+		internal void Edges()
 		{
 			down.Clear();
 			up.Clear();
@@ -38,15 +32,35 @@ namespace UnityEngine
 			last.Clear();
 			foreach(KeyValuePair<object, bool> state in held) last[state.Key] = state.Value;
 		}
-		internal static void Edges() { Edges(held, last, down, up); }
 
-		internal static void Reset()
+		internal void Clear()
 		{
-			axes.Clear();
 			held.Clear();
 			last.Clear();
 			down.Clear();
 			up.Clear();
+		}
+	}
+
+	public static class Input
+	{
+		static Dictionary<string, float> axes = new Dictionary<string, float>();
+		internal static readonly Buttons buttons = new Buttons();
+
+		public static bool backButtonLeavesApp { get; set; }
+
+		public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
+		public static bool GetButton(string buttonName) { return buttons.Held(buttonName); }
+		public static bool GetButtonUp(string buttonName) { return buttons.Up(buttonName); }
+		public static bool GetKeyDown(KeyCode key) { return buttons.Down(key); }
+
+		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
+		public static void SetButton(object button, bool pressed) { buttons.Set(button, pressed); }
+
+		internal static void Reset()
+		{
+			axes.Clear();
+			buttons.Clear();
 		}
 	}
 }
@@ -58,14 +72,14 @@ public static class OVRInput
 	public enum Touch { PrimaryTouchpad }
 
 	static HashSet<Controller> connected = new HashSet<Controller>();
-	static Dictionary<object, bool> held = new Dictionary<object, bool>(), last = new Dictionary<object, bool>(), down = new Dictionary<object, bool>(), up = new Dictionary<object, bool>();
+	internal static readonly Buttons buttons = new Buttons();
 	static Quaternion rotation = Quaternion.identity;
 
 	public static bool IsControllerConnected(Controller controller) { return connected.Contains(controller); }
-	public static bool Get(Button button, Controller controller) { return Input.Get(held, button); }
-	public static bool Get(Touch touch, Controller controller) { return Input.Get(held, touch); }
-	public static bool GetDown(Button button, Controller controller) { return Input.Get(down, button); }
-	public static bool GetUp(Touch touch, Controller controller) { return Input.Get(up, touch); }
+	public static bool Get(Button button, Controller controller) { return buttons.Held(button); }
+	public static bool Get(Touch touch, Controller controller) { return buttons.Held(touch); }
+	public static bool GetDown(Button button, Controller controller) { return buttons.Down(button); }
+	public static bool GetUp(Touch touch, Controller controller) { return buttons.Up(touch); }
 	public static Quaternion GetLocalControllerRotation(Controller controller) { return rotation; }
 	public static void RecenterController(Controller controller) { }
 
@@ -76,18 +90,13 @@ public static class OVRInput
 
 	// Host side: a remote connects or disconnects, a button or the touchpad is held or released, the remote turns.
 	public static void SetConnected(Controller controller, bool isConnected) { if(isConnected) connected.Add(controller); else connected.Remove(controller); }
-	public static void SetButton(object buttonOrTouch, bool pressed) { held[buttonOrTouch] = pressed; }
+	public static void SetButton(object buttonOrTouch, bool pressed) { buttons.Set(buttonOrTouch, pressed); }
 	public static void SetRotation(Quaternion remoteRotation) { rotation = remoteRotation; }
-
-	internal static void Edges() { Input.Edges(held, last, down, up); }
 
 	internal static void Reset()
 	{
 		connected.Clear();
-		held.Clear();
-		last.Clear();
-		down.Clear();
-		up.Clear();
+		buttons.Clear();
 		rotation = Quaternion.identity;
 	}
 }

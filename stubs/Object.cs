@@ -136,15 +136,16 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started;
+		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-		internal MethodInfo Method(string methodName)
+		// The method of that name, whatever its visibility, found once for each type.
+		MethodInfo Method(string methodName)
 		{
-			for(Type t = GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-			{
-				MethodInfo m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).FirstOrDefault(i => i.Name == methodName);
-				if(m != null) return m;
-			}
-			return null;
+			MethodInfo m;
+			if(methods.TryGetValue((GetType(), methodName), out m)) return m;
+			for(Type t = GetType(); t != typeof(MonoBehaviour) && m == null; t = t.BaseType)
+				m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).FirstOrDefault(i => i.Name == methodName);
+			return methods[(GetType(), methodName)] = m;
 		}
 
 		internal bool Call(string methodName, object value = null)
