@@ -84,7 +84,7 @@ namespace UnityEngine
 	{
 		internal static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
 
-		static IEnumerable<Collider> Colliders()
+		static List<Collider> Colliders()
 		{
 			return Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<Collider>().Where(c => c && c.enabled).ToList();
 		}
@@ -115,7 +115,7 @@ namespace UnityEngine
 					body.transform.rotation = Quaternion.AngleAxis(body.angularVelocity.magnitude * dt / Mathf.Deg2Rad, body.angularVelocity) * body.transform.rotation;
 			}
 
-			List<Collider> colliders = Colliders().ToList();
+			List<Collider> colliders = Colliders();
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
 			for(int i = 0; i < colliders.Count; i++)
 				for(int j = i + 1; j < colliders.Count; j++)
