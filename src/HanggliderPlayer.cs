@@ -223,7 +223,7 @@ public class HanggliderPlayer : MonoBehaviour
 	//Updates the current user input in the player component
 	public void SetInput (Vector2 input)
 	{
-		if (ControllerHandler.instance.currentController == MobileControllerType.None) {
+		if (ControllerHandler.instance.currentController == MobileControllerType.Touchpad) {
 			steeringInput.x = Mathf.Lerp(steeringInput.x, -input.x, Time.deltaTime * inputAdjustment);
 			steeringInput.y = Mathf.Lerp(steeringInput.y, input.y, Time.deltaTime * inputAdjustment);
 		} else if (ControllerHandler.instance.currentController == MobileControllerType.GearVRL

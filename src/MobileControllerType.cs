@@ -1,5 +1,4 @@
 public enum MobileControllerType {
-	None,
 	Touchpad,
 	GearVRL,
 	GearVRR,

@@ -192,7 +192,7 @@ public class ParachutePlayer : MonoBehaviour
 
     public void SetInput(Vector2 input)
     {
-        if (ControllerHandler.instance.currentController == MobileControllerType.None)
+        if (ControllerHandler.instance.currentController == MobileControllerType.Touchpad)
         {
             steeringInput = Mathf.Lerp(steeringInput, -input.x, Time.deltaTime * inputAdjustment);
         }

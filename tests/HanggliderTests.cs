@@ -99,10 +99,16 @@ public class HanggliderTests : GameTest
 		Engine.Run(1f);
 		Assert.InRange(player.transform.position.z, 14f, 16f);
 		Assert.True(player.inputIndicator.indicatorEnabled);
+		OVRInput.SetButton(OVRInput.Touch.PrimaryTouchpad, true);
+		Input.SetAxis("Mouse X", 0.5f);
+		Engine.Run(1f);
+		Assert.InRange(player.pivot.localPosition.x, 0.5f, 2f);
+		Assert.InRange(player.pivot.localRotation.eulerAngles.z, 330f, 350f);
+		OVRInput.SetButton(OVRInput.Touch.PrimaryTouchpad, false);
 
 		OVRInput.SetConnected(OVRInput.Controller.RTrackedRemote, true);
 		OVRInput.SetRotation(Quaternion.Euler(0f, 90f, 0f));
-		Engine.Run(4f);
+		Engine.Run(3f);
 		Assert.InRange(player.pivot.localPosition.x, 1f, 2f);
 		Assert.InRange(player.pivot.localRotation.eulerAngles.z, 330f, 350f);
 		Assert.Contains("Run", boar.animator.triggers);

@@ -96,6 +96,12 @@ public class ParachuteTests : GameTest
 		AudioSource audio = player.GetComponent<AudioSource>();
 		Assert.Equal("Open", audio.oneShots[0].name);
 		Assert.True(fan.GetComponent<AudioSource>().isPlaying);
+		OVRInput.SetButton(OVRInput.Touch.PrimaryTouchpad, true);
+		Input.SetAxis("Mouse X", -0.5f);
+		Engine.Run(0.5f);
+		Assert.InRange(player.pivot.localPosition.x, -2f, -0.3f);
+		Assert.InRange(player.pivot.localRotation.eulerAngles.z, 330f, 355f);
+		OVRInput.SetButton(OVRInput.Touch.PrimaryTouchpad, false);
 
 		OVRInput.SetConnected(OVRInput.Controller.RTrackedRemote, true);
 		OVRInput.SetRotation(Quaternion.Euler(0f, 90f, 0f));
