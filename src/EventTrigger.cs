@@ -15,7 +15,7 @@ public class EventTrigger : MonoBehaviour {
 	public float paramFloat;
 
 	void Start () {
-		if(chance < 100 && Random.Range(0,100) > chance) {
+		if(chance < 100 && Random.Range(0,100) >= chance) {
 			if(paramGameObject != null)
 				paramGameObject.SendMessage("RemoveDangerObject", SendMessageOptions.DontRequireReceiver);
 			

@@ -24,7 +24,7 @@ public class Gift : MonoBehaviour {
             gift.transform.position = Vector3.MoveTowards(gift.transform.position, endPos.position, moveSpeed * Time.deltaTime);
         }
 
-        if (Vector3.Distance(player.position, gift.transform.position) <= minPlayerDist && !collected) {
+        if (gift.activeInHierarchy && Vector3.Distance(player.position, gift.transform.position) <= minPlayerDist && !collected) {
             collected = true;
             animator.SetTrigger("Collect");
             if (audioSource != null && collectSound != null)

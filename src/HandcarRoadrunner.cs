@@ -42,8 +42,11 @@ public class HandcarRoadrunner : MonoBehaviour
 
         pathProgress = 0.0f;
 
-        audioSource.loop = true;
-        audioSource.Stop();
+        if (audioSource != null)
+        {
+            audioSource.loop = true;
+            audioSource.Stop();
+        }
     }
 
     // Update is called once per frame

@@ -213,7 +213,10 @@ public class HanggliderController : MonoBehaviour
 		moveTimer += Time.deltaTime;
 		
 		//Adjust the traveling sound effect of the wind using a scaled version of the current speed of the object
-		audioSource.volume = tempMoveSpeed * volumeSpeedScale;
+		if (audioSource != null)
+		{
+			audioSource.volume = tempMoveSpeed * volumeSpeedScale;
+		}
 	}
 
 	//Prepares the player object to fly along the path

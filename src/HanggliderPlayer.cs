@@ -147,7 +147,7 @@ public class HanggliderPlayer : MonoBehaviour
 			}
 			if (desiredDistanceFromPath.y < maxDistanceFromPath.y && desiredSteeringRotation.y < 0)
 			{
-				desiredDistanceFromPath.y = Mathf.Lerp(desiredDistanceFromPath.y, maxDistanceFromPath.y, Time.deltaTime * Mathf.Abs(desiredSteeringRotation.y / maxSteeringRotation.y));
+				desiredDistanceFromPath.y = Mathf.Lerp(desiredDistanceFromPath.y, maxDistanceFromPath.y, Time.deltaTime * steeringMoveSpeed * Mathf.Abs(desiredSteeringRotation.y / maxSteeringRotation.y));
 			}
 		} else
 		{

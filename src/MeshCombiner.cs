@@ -18,19 +18,25 @@ public class MeshCombiner : MonoBehaviour {
 	private void CombineMeshes() {
 		MeshFilter[] meshFilters = GetComponentsInChildren<MeshFilter>();
 		CombineInstance[] combineInstances = new CombineInstance[meshFilters.Length];
+		int count = 0;
 		
 		for(int i = 0; i < meshFilters.Length; i++)
 		{
 			if(meshFilters[i].gameObject.GetComponent<Renderer>() == null)
 				continue;
 
-			combineInstances[i].mesh = meshFilters[i].sharedMesh;
-			combineInstances[i].transform = meshFilters[i].transform.localToWorldMatrix;
+			if(meshFilters[i].sharedMesh != null)
+			{
+				combineInstances[count].mesh = meshFilters[i].sharedMesh;
+				combineInstances[count].transform = meshFilters[i].transform.localToWorldMatrix;
+				count++;
+			}
 			if(keepColliders)
 				meshFilters[i].gameObject.GetComponent<Renderer>().enabled = false;
 			else
 				meshFilters[i].gameObject.SetActive(false);
 		}
+		System.Array.Resize(ref combineInstances, count);
 		
 		transform.GetComponent<MeshFilter>().mesh = new Mesh();
 		transform.GetComponent<MeshFilter>().mesh.CombineMeshes(combineInstances);

@@ -63,9 +63,10 @@ public class ParachuteFan : MonoBehaviour
 
     public void StopFan()
     {
-        if (audioSource == null || pitchInProgress)
+        if (audioSource == null)
             return;
 
+        StopAllCoroutines();
 
         audioSource.loop = true;
         audioSource.Play();
@@ -102,6 +103,8 @@ public class ParachuteFan : MonoBehaviour
 
             yield return new WaitForEndOfFrame();
         }
+
+        audioSource.pitch = curve.Evaluate(currentTime);
 
         if (audioSource.pitch == 0)
         {

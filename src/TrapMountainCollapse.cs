@@ -22,8 +22,11 @@ public class TrapMountainCollapse : MonoBehaviour
         rb.isKinematic = true;
 
         audioSource = GetComponent<AudioSource>();
-        audioSource.loop = true;
-        audioSource.Stop();
+        if (audioSource != null)
+        {
+            audioSource.loop = false;
+            audioSource.Stop();
+        }
 
 
         if (dustEffect != null)

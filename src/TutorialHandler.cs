@@ -9,6 +9,7 @@ public class TutorialHandler : MonoBehaviour
     public GameObject getReady;
 
     private int currentEntry = 0;
+    private Dictionary<GameObject, float> fadeTargets = new Dictionary<GameObject, float>();
 
     public float alpha = 0.7f;
     public float fadeSpeed = 5.0f;
@@ -78,10 +79,11 @@ public class TutorialHandler : MonoBehaviour
     private IEnumerator Fade(GameObject entry, float alpha)
     {
         Text img = entry.GetComponentInChildren<Text>();
+        fadeTargets[entry] = alpha;
 
         if(img != null)
         {
-            while (img.color.a != alpha)
+            while (img.color.a != alpha && fadeTargets[entry] == alpha)
             {
                 if (!PlatformSettings.instance.gamePaused)
                 {

@@ -168,5 +168,10 @@ namespace UnityEngine
 			Engine.Resume(c);
 			return c;
 		}
+
+		public void StopAllCoroutines()
+		{
+			Engine.StopCoroutines(this);
+		}
 	}
 }

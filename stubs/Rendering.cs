@@ -35,7 +35,7 @@ namespace UnityEngine
 		public Vector3[] vertices = new Vector3[0];
 		public void CombineMeshes(CombineInstance[] combine)
 		{
-			vertices = combine.Where(c => c.mesh != null).SelectMany(c => c.mesh.vertices.Select(c.transform.MultiplyPoint3x4)).ToArray();
+			vertices = combine.SelectMany(c => c.mesh.vertices.Select(c.transform.MultiplyPoint3x4)).ToArray();
 		}
 	}
 

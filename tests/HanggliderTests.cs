@@ -173,6 +173,11 @@ public class HanggliderTests : GameTest
 		tutorial.SetGetReady(false);
 		Engine.Run(1f);
 		Assert.Equal(0f, Alpha(tutorial.getReady));
+		tutorial.SetGetReady(true);
+		Engine.Frame();
+		tutorial.SetGetReady(false);
+		Engine.Run(1f);
+		Assert.Equal(0f, Alpha(tutorial.getReady));
 
 		Assert.False(inGameMenu.isActive);
 		player.head.rotation = Quaternion.Euler(0f, 90f, 0f);

@@ -71,4 +71,26 @@ public class MenuTests : GameTest
 		Engine.Run(2.5f);
 		Assert.Equal(1f, menu.blueprint.color.a, 2);
 	}
+
+	[Fact]
+	public void ATapDuringAFadeIsRefusedAndALaterOneTakesEffect()
+	{
+		LoadMenu();
+		menu.cameraEffectsHandler.fadeCurves[0] = MenuScene.Fade("FadeIn", 0f, 1f, 3f, 0f);
+		Engine.Run(1.2f);
+		Tap();
+		Engine.Run(2f);
+		Tap();
+		Engine.Run(0.5f);
+		Tap();
+		Engine.Run(0.5f);
+		Tap();
+		Engine.Run(1.5f);
+		Near(menu.designerBoardPosition.position, menu.head.position);
+		Assert.Equal(MenuScene.Name, SceneManager.GetActiveScene().name);
+
+		Tap();
+		Engine.Run(1.2f);
+		Assert.Equal("Hangglider", SceneManager.GetActiveScene().name);
+	}
 }

@@ -96,7 +96,7 @@ public class SledTests : GameTest
 			secondSanta = Santa("SecondSanta", 100f, 600f, 12f);
 			secondSanta.gameObject.SetActive(false);
 			gift = MenuScene.Create("Gift", Vector3.zero).AddComponent<Gift>();
-			gift.gift = MenuScene.Create("Present", new Vector3(500f, 0f, 0f), gift.transform);
+			gift.gift = MenuScene.Create("Present", new Vector3(0f, 0f, 100f), gift.transform);
 			gift.animator = gift.gift.AddComponent<Animator>();
 			gift.startPos = MenuScene.Create("GiftStart", new Vector3(0f, 30f, 150f)).transform;
 			gift.endPos = MenuScene.Create("GiftEnd", new Vector3(0f, 0f, 190f)).transform;
@@ -191,6 +191,7 @@ public class SledTests : GameTest
 		Engine.Run(14f);
 		Assert.Contains("Drop", secondSanta.roadrunnerAnimator.triggers);
 		Assert.Single(gift.audioSource.oneShots);
+		Assert.Equal(new[] { "Start", "Collect" }, gift.animator.triggers);
 		Assert.True(ChristmasGameMode.instance.returnToMenu);
 		Assert.False(sled.sledAudioSource.isPlaying);
 		Vector3 santaAt = secondSanta.transform.position;

@@ -120,10 +120,10 @@ namespace AntiheroSimulator
                 if (box == null)
                     return;
 
-                levelName = box.sceneName;
-
                 if(cameraEffectsHandler.FadeScreen("FadeOutIn"))
                 {
+                    levelName = box.sceneName;
+
                     AudioSource audioSource = GetComponent<AudioSource>();
                     if (audioSource != null)
                     {
@@ -175,11 +175,13 @@ namespace AntiheroSimulator
             if (ControllerHandler.instance.getTriggerDown && inputTimer < Time.time)
             {
                 inputTimer = Time.time + 0.5f;
+                if (!cameraEffectsHandler.FadeScreen("FadeOut"))
+                    return;
+
                 loadLevel = true;
 
                 blueprintDesiredAlpha = 0.0f;
 
-                cameraEffectsHandler.FadeScreen("FadeOut");
                 cameraEffectsHandler.OnScreenBlack += LoadLevel;
             }
         }
