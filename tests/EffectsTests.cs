@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
 
-// Job 5: fades, the crash camera and the return; job 2: the headset pause.
+// Fades, the crash camera and the return; the headset pause.
 public class EffectsTests : GameTest
 {
 	MonoBehaviour mode;

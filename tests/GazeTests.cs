@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 14: gaze controls and the skateboard.
+// Gaze controls and the skateboard.
 public class GazeTests : GameTest
 {
 	GazeController gaze;

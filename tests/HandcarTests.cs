@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 7: the handcar level.
+// The handcar level.
 public class HandcarTests : GameTest
 {
 	HandcarGameMode mode;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job 6: the hang glider level; job 13: its tutorial and in-game menu.
+// The hang glider level; its tutorial and in-game menu.
 public class HanggliderTests : GameTest
 {
 	HanggliderController glider;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 3: controller input, with the indicator, the info text, the touch controller and the remote's laser.
+// Controller input, with the indicator, the info text, the touch controller and the remote's laser.
 public class InputTests : GameTest
 {
 	ControllerHandler controller;

@@ -5,7 +5,7 @@ using UnityStandardAssets.ImageEffects;
 using AntiheroSimulator;
 using Xunit;
 
-// Job 4: the level select menu.
+// The level select menu.
 public class MenuTests : GameTest
 {
 	MenuHandler menu;

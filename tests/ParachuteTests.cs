@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 8: the parachute level.
+// The parachute level.
 public class ParachuteTests : GameTest
 {
 	ParachuteController jumper;

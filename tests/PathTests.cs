@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Job 10: path following.
+// Path following.
 public class PathTests : GameTest
 {
 	static BezierPath TwoSegments()

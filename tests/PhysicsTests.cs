@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The physics that the jobs rest on: pointing, the rail below the handcar, and trigger messages.
+// The physics that the levels rest on: pointing, the rail below the handcar, and trigger messages.
 public class PhysicsTests : GameTest
 {
 	public static BezierPath Path(Vector3 start, Vector3 end)

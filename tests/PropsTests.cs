@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 15: sounds and props.
+// Sounds and props.
 public class PropsTests : GameTest
 {
 	[Fact]

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job 9: the Christmas sled level.
+// The Christmas sled level.
 public class SledTests : GameTest
 {
 	SledController sledder;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 1: the start and the Oculus entitlement.
+// The start and the Oculus entitlement.
 public class StartTests : GameTest
 {
 	[Fact]

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Job 11: traps and chasers; job 12: the danger indicator.
+// Traps and chasers; the danger indicator.
 public class TrapTests : GameTest
 {
 	Renderer indicator;
