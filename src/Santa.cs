@@ -51,23 +51,23 @@ public class Santa : MonoBehaviour {
      }
 
     void OnTriggerEnter(Collider collider) {
-        EventTrigger collide = collider.gameObject.GetComponent<EventTrigger>();
-        if (collide != null) {
-            if (collide.triggerName == "LaunchCatapult") {
+        EventTrigger eventTrigger = collider.gameObject.GetComponent<EventTrigger>();
+        if (eventTrigger != null) {
+            if (eventTrigger.triggerName == "LaunchCatapult") {
                 if (player != null)
                     player.SantaArrived();
             }
-            else if (collide.triggerName == "Gift") {
+            else if (eventTrigger.triggerName == "Gift") {
                 roadrunnerAnimator.SetTrigger("Drop");
-                collide.paramGameObject.SendMessage("EventTrigger", SendMessageOptions.RequireReceiver);
+                eventTrigger.paramGameObject.SendMessage("EventTrigger", SendMessageOptions.RequireReceiver);
             }
-            else if (collide.triggerName == "SetSpeed") {
-                desiredSpeed = collide.paramFloat;
+            else if (eventTrigger.triggerName == "SetSpeed") {
+                desiredSpeed = eventTrigger.paramFloat;
             }
-            else if (collide.triggerName == "SetSanta") {
-                collide.paramGameObject.SetActive(collide.paramFloat > 0f ? true : false);
+            else if (eventTrigger.triggerName == "SetSanta") {
+                eventTrigger.paramGameObject.SetActive(eventTrigger.paramFloat > 0f ? true : false);
             }
-            else if (collide.triggerName == "SantaLaugh") {
+            else if (eventTrigger.triggerName == "SantaLaugh") {
                 if (audioSource != null && laugh != null)
                     audioSource.PlayOneShot(laugh);
             }

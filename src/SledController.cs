@@ -40,16 +40,16 @@ public class SledController : MonoBehaviour {
         CheckAbyss();
     }
     void OnTriggerEnter(Collider collider) {
-        EventTrigger collide = collider.gameObject.GetComponent<EventTrigger>();
-        if (collide != null) {
-            TriggerHandler(collide);
+        EventTrigger eventTrigger = collider.gameObject.GetComponent<EventTrigger>();
+        if (eventTrigger != null) {
+            TriggerHandler(eventTrigger);
         }
     }
 
     void OnTriggerStay (Collider collider) {
-        EventTrigger collide = collider.gameObject.GetComponent<EventTrigger>();
-        if (collide != null) {
-            TriggerHandler(collide);
+        EventTrigger eventTrigger = collider.gameObject.GetComponent<EventTrigger>();
+        if (eventTrigger != null) {
+            TriggerHandler(eventTrigger);
         }
     }
     

@@ -78,20 +78,20 @@ public class TutorialHandler : MonoBehaviour
 
     private IEnumerator Fade(GameObject entry, float alpha)
     {
-        Text img = entry.GetComponentInChildren<Text>();
+        Text text = entry.GetComponentInChildren<Text>();
         fadeTargets[entry] = alpha;
 
-        if(img != null)
+        if(text != null)
         {
-            while (img.color.a != alpha && fadeTargets[entry] == alpha)
+            while (text.color.a != alpha && fadeTargets[entry] == alpha)
             {
                 if (!PlatformSettings.instance.gamePaused)
                 {
-                    img.color = Color.Lerp(img.color, new Color(img.color.r, img.color.g, img.color.b, alpha), Time.fixedDeltaTime * fadeSpeed);
+                    text.color = Color.Lerp(text.color, new Color(text.color.r, text.color.g, text.color.b, alpha), Time.fixedDeltaTime * fadeSpeed);
 
-                    if (Mathf.Abs(img.color.a - alpha) < 0.05f)
+                    if (Mathf.Abs(text.color.a - alpha) < 0.05f)
                     {
-                        img.color = new Color(img.color.r, img.color.g, img.color.b, alpha);
+                        text.color = new Color(text.color.r, text.color.g, text.color.b, alpha);
                     }
                 }
                 yield return new WaitForFixedUpdate();
