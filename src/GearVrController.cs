@@ -29,7 +29,6 @@ public class GearVrController : MonoBehaviour {
 	}
 
 	void LateUpdate() {
-		Vector3 newDir = Quaternion.Euler( 0, Camera.main.transform.localRotation.eulerAngles.y, 0 ) * baseDir;
 		hook.localPosition = hookPos;
 		hook.RotateAround(Camera.main.transform.position,
 		                  Vector3.up, 

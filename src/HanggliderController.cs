@@ -186,9 +186,7 @@ public class HanggliderController : MonoBehaviour
 	//Issue input from the player to the player object
 	private void UpdateInput ()
 	{
-		Vector2 input = new Vector2(0, 0);
-
-		input = ControllerHandler.instance.joystickInput;
+		Vector2 input = ControllerHandler.instance.joystickInput;
 		
 		player.SetInput(input);
 	}

@@ -50,7 +50,7 @@ public class ObjectCollisionEffect : MonoBehaviour {
 			}
 
 			if(collisionEffect != null) {
-				spawnedEffect = (GameObject)Instantiate(collisionEffect, transform.position, Quaternion.identity);
+				spawnedEffect = Instantiate(collisionEffect, transform.position, Quaternion.identity);
 			}
 
 			if(effectMaxLength > 0) {

@@ -176,9 +176,7 @@ public class ParachuteController : MonoBehaviour
 
     private void UpdateInput()
     {
-        Vector2 inputValue = new Vector2(0.0f, 0.0f);
-
-        inputValue = ControllerHandler.instance.joystickInput;
+        Vector2 inputValue = ControllerHandler.instance.joystickInput;
         player.SetInput(inputValue);
     }
        

@@ -243,8 +243,7 @@ public class SledController : MonoBehaviour {
     }
 
     void UpdateInput() {
-        Vector2 dir = new Vector2(0f,0f);
-        dir = ControllerHandler.instance.joystickInput;
+        Vector2 dir = ControllerHandler.instance.joystickInput;
         player.SetInput(dir);
     }
 
