@@ -5,17 +5,10 @@ public class GearVrController : MonoBehaviour {
 	[SerializeField] private Transform pointer;
 	[SerializeField] private LineRenderer laser;
 
-	Vector3 baseDir;
-
 	Vector3 hookPos;
 	Transform hook;
 
 	void Awake() {
-		baseDir = transform.position - 
-			new Vector3(Camera.main.transform.position.x, 
-			            transform.position.y, 
-			            Camera.main.transform.position.z);
-
 		GameObject go = new GameObject();
 		go.transform.position = transform.position;
 		go.transform.parent = Camera.main.transform.parent;
